@@ -1,7 +1,7 @@
 using Assets.Scripts.Database;
 using Assets.Scripts.Events;
 using Assets.Scripts.Network;
-using Assets.Scripts.Network.PacketsStructures;
+using static Assets.Scripts.Network.PacketsStructures;
 using Newtonsoft.Json;
 using System.Linq;
 using UnityEngine;

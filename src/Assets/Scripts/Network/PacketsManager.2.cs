@@ -1,5 +1,5 @@
 using System;
-using Assets.Scripts.Network.PacketsStructures;
+using static Assets.Scripts.Network.PacketsStructures;
 using Assets.Scripts.Events;
 
 namespace Assets.Scripts.Network

@@ -5,7 +5,7 @@ using UnityEngine;
 using Assets.Scripts.Database;
 using System.Globalization;
 using Assets.Scripts.Network;
-using Assets.Scripts.Network.PacketsStructures;
+using static Assets.Scripts.Network.PacketsStructures;
 using Assets.Scripts.GameObjectNetwork;
 using Assets.Scripts.Events;
 using Assets.Scripts.Events.GameObjectsNetwork;

@@ -1,0 +1,9 @@
+using System;
+
+namespace Assets.Scripts.Database
+{
+    [Serializable]
+    public struct Equipment
+    {
+    }
+}
