@@ -146,7 +146,7 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
-        internal Component AddComponent(Type type)
+        public Component AddComponent(Type type)
         {
             var component = (Component)Activator.CreateInstance(type, true);
             Attach(component);

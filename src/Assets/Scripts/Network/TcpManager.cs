@@ -40,8 +40,8 @@ namespace Assets.Scripts.Network
                 ClientSocket.TcpClient.Connect(address, port);
 
                 Thread clientThread = new Thread(ThreadNewServerMessages) { Name = "ThreadNewServerMessages" };
-                clientThread.Start(ClientSocket);
                 _isRunning = true;
+                clientThread.Start(ClientSocket);
             }
             catch (Exception exception)
             {
