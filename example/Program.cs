@@ -16,6 +16,7 @@ namespace Example
         {
             Scenes.Register(Path.Combine(AppContext.BaseDirectory, "Data"));
             Engine.LoadScene(Scenes.Login);
+            Engine.Step();
 
             var lines = new BlockingCollection<string>();
             new Thread(() =>

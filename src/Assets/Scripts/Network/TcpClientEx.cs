@@ -200,7 +200,7 @@ namespace Assets.Scripts.Network
                     {
                         var s = (string)value;
 
-                        if (!s.EndsWith("\0"))
+                        if (!s.EndsWith("\0", StringComparison.Ordinal))
                         {
                             s += '\0';
                         }
