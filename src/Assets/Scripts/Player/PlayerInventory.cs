@@ -420,9 +420,9 @@ namespace Assets.Scripts.Player
                 {
                     _yRotationWorldObject += 45;
 
-                    // Scrolling up wraps to 45 instead of 0, so scroll steps go 315 then 45.
+                    // Scrolling up wraps 360 back to 0, so scroll steps go 315 then 0.
                     if (_yRotationWorldObject >= 360)
-                        _yRotationWorldObject = 45;
+                        _yRotationWorldObject = 0;
                 }
 
                 if (Input.GetAxis("Mouse ScrollWheel") < 0)
