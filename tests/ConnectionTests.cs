@@ -1,4 +1,6 @@
+using System.Linq;
 using Assets.Scripts.Events;
+using Example;
 using UnityEngine;
 using Xunit;
 
@@ -7,7 +9,39 @@ namespace Tests
     public class ConnectionTests
     {
         [Fact]
-        public void LoginIsAcceptedAndAsksItsOwnStat()
+        public void ConnectionStoresTheFieldsAndLoadsTheGameScene()
+        {
+            Harness.Scene(Scenes.Login);
+            Harness.Frames(1);
+            GuiControl[] fields = Engine.Controls.Where(c => c.Kind == "TextField").ToArray();
+            Harness.Type(fields[0], "Carol");
+            Harness.Type(fields[1], "127.0.0.2");
+            Harness.Type(fields[2], "7001");
+            Harness.Click(Harness.Control("Button", c => c.Text == "Connection"));
+
+            Assert.Equal("Carol", ServerConnection.PlayerName);
+            Assert.Equal("127.0.0.2", ServerConnection.IpServer);
+            Assert.Equal(7001, ServerConnection.PortServer);
+            Assert.NotNull(GameObject.Find("ServerConnectionPrefab"));
+        }
+
+        [Theory]
+        [InlineData(0, "")]
+        [InlineData(2, "port")]
+        public void AnEmptyFieldOrABadPortIsRefused(int field, string text)
+        {
+            Harness.Scene(Scenes.Login);
+            Harness.Frames(1);
+            Harness.Type(Engine.Controls.Where(c => c.Kind == "TextField").ElementAt(field), text);
+            Harness.Click(Harness.Control("Button", c => c.Text == "Connection"));
+
+            Assert.True(Harness.Logged("Error with your informations."));
+            Assert.NotNull(GameObject.Find("ConnectionGUI"));
+            Assert.Null(GameObject.Find("ServerConnectionPrefab"));
+        }
+
+        [Fact]
+        public void LoginIsAcceptedAsksItsOwnStatAndLogsOutOnDestroy()
         {
             string asked = null;
             System.Action<string> onAsk = name => asked = name;
@@ -22,6 +56,51 @@ namespace Tests
             {
                 PacketsManagerEvents.OnSendPlayerStatRequest -= onAsk;
             }
+
+            Engine.DestroyAll();
+            System.Threading.Thread.Sleep(200);
+            using (var again = new RawClient("Alice"))
+                Assert.Equal(new byte[] { 15, 1, 0, 0, 0, 0 }, again.LoginReply);
+        }
+
+        [Fact]
+        public void ALoginRefusedPrintsItsReason()
+        {
+            Harness.NewServer();
+            using (new RawClient("Alice"))
+            {
+                Harness.Game("Alice", false);
+                Harness.Until(() => Harness.Logged("Cannot login: Already online."));
+            }
+        }
+
+        [Fact]
+        public void ItReconnectsWhileTheServerIsDown()
+        {
+            Harness.NewServer();
+            Harness.Server.Stop();
+            Harness.Game("Alice", false);
+            Harness.Frames(2);
+            Harness.Server = new GameServer.Server(Harness.DataDir);
+            Harness.Server.Start(Harness.Port);
+            int reconnections = 0;
+            System.Action onReconnection = () => reconnections++;
+            ServerTcpManagerEvents.OnTcpServerReconnection += onReconnection;
+            try
+            {
+                Harness.Until(() => reconnections > 0, 4000);
+                Harness.Until(() => PlayerInfoText().Contains("Health: 100"));
+            }
+            finally
+            {
+                ServerTcpManagerEvents.OnTcpServerReconnection -= onReconnection;
+            }
+        }
+
+        private static string PlayerInfoText()
+        {
+            GuiControl box = Engine.Controls.LastOrDefault(c => c.Kind == "Box" && c.Text.StartsWith("Health"));
+            return box == null ? string.Empty : box.Text;
         }
     }
 }
