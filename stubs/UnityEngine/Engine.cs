@@ -166,6 +166,7 @@ namespace UnityEngine
             _typedRect = null;
 
             List<Object> due;
+            now = DateTime.UtcNow;
             lock (_lock)
             {
                 due = _destroys.Where(d => d.Value <= now).Select(d => d.Key).ToList();
