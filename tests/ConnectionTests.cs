@@ -15,12 +15,12 @@ namespace Tests
             Harness.Frames(1);
             GuiControl[] fields = Engine.Controls.Where(c => c.Kind == "TextField").ToArray();
             Harness.Type(fields[0], "Carol");
-            Harness.Type(fields[1], "127.0.0.2");
+            Harness.Type(fields[1], "localhost");
             Harness.Type(fields[2], "7001");
             Harness.Click(Harness.Control("Button", c => c.Text == "Connection"));
 
             Assert.Equal("Carol", ServerConnection.PlayerName);
-            Assert.Equal("127.0.0.2", ServerConnection.IpServer);
+            Assert.Equal("localhost", ServerConnection.IpServer);
             Assert.Equal(7001, ServerConnection.PortServer);
             Assert.NotNull(GameObject.Find("ServerConnectionPrefab"));
         }
