@@ -497,7 +497,7 @@ namespace GameServer
                 {
                     Print(client, packet, ReadString(reader));
                     Slot gun = Equipped(player);
-                    CatalogueEntry weapon = gun == null ? null : _weapons.FirstOrDefault(w => w.ItemID == gun.ItemID);
+                    CatalogueEntry weapon = EquippedWeapon(gun);
                     if (weapon == null)
                         break;
                     for (int i = 0; i < player.Inventory.Length && gun.Option1 < weapon.MagazineSize; i++)
@@ -520,7 +520,7 @@ namespace GameServer
                     string touched = ReadString(reader);
                     Print(client, packet, touched);
                     Slot gun = Equipped(player);
-                    CatalogueEntry weapon = gun == null ? null : _weapons.FirstOrDefault(w => w.ItemID == gun.ItemID);
+                    CatalogueEntry weapon = EquippedWeapon(gun);
                     if (weapon == null)
                         break;
                     gun.Option1 = Math.Max(0, gun.Option1 - 1);
@@ -608,6 +608,11 @@ namespace GameServer
             return InRange(player, player.EquipedSlotId) ? player.Inventory[player.EquipedSlotId] : null;
         }
 
+        private CatalogueEntry EquippedWeapon(Slot gun)
+        {
+            return gun == null ? null : _weapons.FirstOrDefault(w => w.ItemID == gun.ItemID);
+        }
+
         private void Take(Player player, int slotId, int count)
         {
             player.Inventory[slotId].Stack -= (short)count;
@@ -651,7 +656,7 @@ namespace GameServer
             var writer = new BinaryWriter(bytes);
             writer.Write(Build(Packets.DropItem, drop.Name));
             WriteSlot(writer, drop.Slot, true);
-            writer.Write(Build(Packets.None, drop.Position), 1, 12);
+            WriteVector(writer, drop.Position);
             return bytes.ToArray();
         }
 
@@ -696,13 +701,16 @@ namespace GameServer
                 else if (field is byte)
                     writer.Write((byte)field);
                 else if (field is Vector)
-                {
-                    writer.Write(((Vector)field).X);
-                    writer.Write(((Vector)field).Y);
-                    writer.Write(((Vector)field).Z);
-                }
+                    WriteVector(writer, (Vector)field);
             }
             return bytes.ToArray();
+        }
+
+        private static void WriteVector(BinaryWriter writer, Vector vector)
+        {
+            writer.Write(vector.X);
+            writer.Write(vector.Y);
+            writer.Write(vector.Z);
         }
 
         private static Vector ReadVector(BinaryReader reader)
