@@ -44,7 +44,7 @@ namespace Tests
         {
             Harness.Ready("Alice");
             Input.SetButton("PlayersOnline", true);
-            Harness.Until(() => Engine.Controls.Any(c => c.Kind == "Box" && c.Text.StartsWith("Lost Island stand-in server")
+            Harness.Until(() => Engine.Controls.Any(c => c.Kind == "Box" && c.Text.StartsWith("Stand-in server")
                 && c.Text.Contains("Players online (1/16)") && c.Text.EndsWith("Alice" + Environment.NewLine)));
             Input.SetButton("PlayersOnline", false);
             Harness.Frames(1);

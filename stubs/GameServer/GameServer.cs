@@ -66,9 +66,7 @@ namespace GameServer
     public class CatalogueEntry
     {
         public int ID { get; set; }
-        public string Name { get; set; }
         public int ItemType { get; set; }
-        public short StackMax { get; set; }
         public int ItemID { get; set; }
         public float Damage { get; set; }
         public int MagazineSize { get; set; }

@@ -376,7 +376,7 @@ namespace UnityEngine
 
         public static Resolution currentResolution
         {
-            get { return new Resolution { width = width, height = height }; }
+            get { return new Resolution { height = height }; }
         }
     }
 

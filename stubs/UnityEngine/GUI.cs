@@ -9,11 +9,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
-        Escape = 27,
-        Space = 32
+        Return = 13
     }
 
     public enum EventType
@@ -21,15 +17,12 @@ namespace UnityEngine
         MouseDown = 0,
         MouseUp = 1,
         KeyDown = 4,
-        Repaint = 7,
-        Layout = 8
+        Repaint = 7
     }
 
     public enum TextAnchor
     {
-        UpperLeft = 0,
-        UpperCenter = 1,
-        MiddleCenter = 4
+        UpperLeft = 0
     }
 
     public static class Input

@@ -439,11 +439,8 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 Force;
-
         public void AddForce(Vector3 force)
         {
-            Force += force;
         }
     }
 
@@ -464,16 +461,8 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public List<AudioClip> Played = new List<AudioClip>();
-
-        internal override void OnCloned()
-        {
-            Played = new List<AudioClip>();
-        }
-
         public void PlayOneShot(AudioClip clip)
         {
-            Played.Add(clip);
         }
     }
 
