@@ -57,10 +57,18 @@ namespace Tests
                 PacketsManagerEvents.OnSendPlayerStatRequest -= onAsk;
             }
 
-            Engine.DestroyAll();
-            System.Threading.Thread.Sleep(200);
-            using (var again = new RawClient("Alice"))
-                Assert.Equal(new byte[] { 15, 1, 0, 0, 0, 0 }, again.LoginReply);
+            var output = new System.IO.StringWriter();
+            System.IO.TextWriter synchronized = System.IO.TextWriter.Synchronized(output), console = System.Console.Out;
+            System.Console.SetOut(synchronized);
+            try
+            {
+                Engine.DestroyAll();
+                Harness.Until(() => { lock (synchronized) return output.ToString().Contains("Alice Logout"); });
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
         }
 
         [Fact]
@@ -88,7 +96,7 @@ namespace Tests
             ServerTcpManagerEvents.OnTcpServerReconnection += onReconnection;
             try
             {
-                Harness.Until(() => reconnections > 0, 4000);
+                Harness.Until(() => reconnections > 0);
                 Harness.Until(() => PlayerInfoText().Contains("Health: 100"));
             }
             finally

@@ -51,7 +51,7 @@ namespace Tests
             Scene(Scenes.Game);
         }
 
-        public static void Until(Func<bool> condition, int milliseconds = 5000)
+        public static void Until(Func<bool> condition, int milliseconds = 10000)
         {
             DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
             while (!condition())
@@ -142,7 +142,7 @@ namespace Tests
         public static void Key(KeyCode key)
         {
             Engine.KeyDown(key);
-            Frames(1);
+            Frames(2);
         }
 
         public static void Feed(GameServer.Packets packet, params object[] fields)

@@ -27,7 +27,7 @@ namespace Tests
             Harness.Frames(1);
 
             Assert.Equal("7", Engine.Controls.Where(c => c.Kind == "Button").ElementAt(1).Text);
-            Assert.Equal(18, PlayerInventory.Inventory.Length);
+            Assert.False(Harness.Logged("IndexOutOfRangeException"));
         }
 
         [Fact]

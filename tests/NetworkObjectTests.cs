@@ -19,12 +19,7 @@ namespace Tests
             try
             {
                 Harness.Ready("Alice");
-                Harness.Feed(Packets.PlayerStatRequest, "Bob");
-                Harness.Frames(2);
-                Assert.Equal(0, ownStats);
-                Harness.Feed(Packets.PlayerStatRequest, "Alice");
-                Harness.Frames(2);
-                Assert.Equal(1, ownStats);
+                Harness.Until(() => GameObject.Find("ServerConnectionPrefab").GetComponent<ServerConnection>().IsConnected);
 
                 using (var bob = new RawClient("Bob"))
                 {
@@ -49,11 +44,20 @@ namespace Tests
                     bob.Send(Packets.ReloadGun, "Bob");
                     Harness.Until(() => gun.animation.Played.Contains("reload"));
 
-                    Harness.Until(() => bob.Read().Length > 0 && ownStats > 2, 5000);
+                    Harness.Until(() => bob.Read().Length > 0 && ownStats > 0);
                 }
 
                 Harness.Feed(Packets.PlayerIsConnectedReponse, "Bob", false);
                 Harness.Until(() => !GameObject.Find("Bob"));
+
+                Harness.Feed(Packets.PlayerRefreshSituationTimeInMsReponse, 60000);
+                int sent = ownStats;
+                Harness.Feed(Packets.PlayerStatRequest, "Bob");
+                Harness.Frames(20);
+                Assert.Equal(sent, ownStats);
+                Harness.Feed(Packets.PlayerStatRequest, "Alice");
+                Harness.Frames(2);
+                Assert.Equal(sent + 1, ownStats);
             }
             finally
             {

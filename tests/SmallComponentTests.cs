@@ -32,12 +32,15 @@ namespace Tests
             TaskExecutorScript.ScheduleTask(() => { throw new System.InvalidOperationException(); });
             TaskExecutorScript.ScheduleTask(() => ran++);
             TaskExecutorScript.ScheduleTask(() => ran++);
+            TaskExecutorScript.ScheduleTask(() => ran++);
             Harness.Frames(1);
             Assert.Equal(40, arms.camera.fieldOfView);
             Assert.Equal(new Vector3(5, 20, 30), copy.transform.localEulerAngles);
             Assert.Equal(1, ran);
             Harness.Frames(1);
             Assert.Equal(3, ran);
+            Harness.Frames(1);
+            Assert.Equal(4, ran);
         }
     }
 }

@@ -72,6 +72,12 @@ namespace Tests
                 Assert.Equal(0, reloads);
 
                 PlayerInventory.Inventory[0].Option1 = 0;
+                Assets.Scripts.Database.Slot ammo = PlayerInventory.Inventory[1];
+                PlayerInventory.Inventory[1] = new Assets.Scripts.Database.Slot();
+                Harness.Press("Reload");
+                Assert.Equal(0, reloads);
+
+                PlayerInventory.Inventory[1] = ammo;
                 Harness.Press("Reload");
                 Assert.Equal(1, reloads);
                 Assert.Contains("reload", gun.animation.Played);

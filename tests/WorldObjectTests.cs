@@ -31,6 +31,14 @@ namespace Tests
             Assert.True(Vector3.Distance(new Vector3(0, 0, 1.5f), GameObject.Find("Foundation_1").transform.position) < 0.001f);
             Assert.Equal(-1, GameObject.Find("Alice").GetComponent<PlayerInventory>().SelectedSlot);
             Harness.Until(() => PlayerInventory.Inventory[5].Stack == 4);
+
+            PlayerInventory.MoveItem(6, 5);
+            GameObject.Find("Main Camera").transform.localEulerAngles = new Vector3(10, 0, 0);
+            Harness.Press("Slot 6");
+            Assert.Null(GameObject.Find("Wall(Clone)"));
+            GameObject.Find("Main Camera").transform.localEulerAngles = new Vector3(45, 0, 0);
+            Harness.Frames(1);
+            Assert.NotNull(GameObject.Find("Wall(Clone)"));
         }
 
         [Fact]
