@@ -11,7 +11,8 @@ namespace Tests
         public void APreviewSnapsTurnsAndIsPlaced()
         {
             Harness.Ready("Alice");
-            GameObject.Find("Main Camera").transform.localEulerAngles = new Vector3(45, 0, 0);
+            Transform camera = GameObject.Find("Main Camera").transform;
+            camera.localEulerAngles = new Vector3(45, 0, 0);
             Harness.Press("Slot 6");
             Transform preview = GameObject.Find("WeaponAnchor").transform.GetChild(0);
             Assert.Equal(2, preview.gameObject.layer);
@@ -33,10 +34,10 @@ namespace Tests
             Harness.Until(() => PlayerInventory.Inventory[5].Stack == 4);
 
             PlayerInventory.MoveItem(6, 5);
-            GameObject.Find("Main Camera").transform.localEulerAngles = new Vector3(10, 0, 0);
+            camera.localEulerAngles = new Vector3(10, 0, 0);
             Harness.Press("Slot 6");
             Assert.Null(GameObject.Find("Wall(Clone)"));
-            GameObject.Find("Main Camera").transform.localEulerAngles = new Vector3(45, 0, 0);
+            camera.localEulerAngles = new Vector3(45, 0, 0);
             Harness.Frames(1);
             Assert.NotNull(GameObject.Find("Wall(Clone)"));
         }
