@@ -366,7 +366,7 @@ public class GameObjectNetworkManager : MonoBehaviour
 
     private void OnGetPlayerStatRequest(string playername)
     {
-        if (this.MainPlayerGameObject.name == playername)
+        if (ServerConnection.PlayerName == playername)
         {
             this.SendPlayerStatNoMainThread();
         }

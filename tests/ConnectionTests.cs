@@ -1,5 +1,8 @@
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Assets.Scripts.Events;
+using Assets.Scripts.Network;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -102,6 +105,38 @@ namespace Tests
             finally
             {
                 ServerTcpManagerEvents.OnTcpServerReconnection -= onReconnection;
+            }
+        }
+
+        [Fact]
+        public void APacketSplitOverTwoWritesIsReadWholeAndADroppedConnectionStops()
+        {
+            Engine.Reset();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string serverName = null;
+            System.Action<string> onName = name => serverName = name;
+            PacketsManagerEvents.OnServerNameReponse += onName;
+            try
+            {
+                ServerManager.Current = new ServerManager("Alice");
+                Assert.True(ServerManager.Current.TcpManager.Launch("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+                using (TcpClient peer = listener.AcceptTcpClient())
+                {
+                    byte[] packet = GameServer.Server.Build(GameServer.Packets.ServerNameReponse, "Stand-in server");
+                    peer.GetStream().Write(packet, 0, 6);
+                    System.Threading.Thread.Sleep(200);
+                    peer.GetStream().Write(packet, 6, packet.Length - 6);
+                    Harness.Until(() => serverName != null);
+                    Assert.Equal("Stand-in server", serverName);
+                }
+
+                Harness.Until(() => !ServerManager.Current.TcpManager.IsLaunched);
+            }
+            finally
+            {
+                PacketsManagerEvents.OnServerNameReponse -= onName;
+                listener.Stop();
             }
         }
 

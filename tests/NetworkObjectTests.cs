@@ -88,6 +88,11 @@ namespace Tests
             Harness.Server.Remote(false, "Alice", "UseItem", "2");
             Harness.Until(() => GameObject.Find("Alice").GetComponent<PlayerInfo>().Hunger == 100);
 
+            byte[] payload = Assets.Scripts.Network.TcpClientEx.ObjectToByteArraySerialize(new System.Collections.Generic.List<int> { 2 });
+            byte[] call = Server.Build(Packets.SendMessageRemote, "Alice", "UseItem", payload.Length);
+            Assets.Scripts.Network.PacketsManager.Parser(call.Concat(payload).ToArray());
+            Assert.True(Harness.Logged("SerializationException"));
+
             Harness.Press("Slot 1");
             Harness.Server.Remote(true, "Alice", "ChangeInputFire2", "true");
             Harness.Until(() => GameObject.Find("WeaponAnchor").GetComponentsInChildren<ArmBase>()[0].Fire2Input);

@@ -351,14 +351,20 @@ namespace Assets.Scripts.GameObjectNetwork
                     {
                         TaskExecutorScript.ScheduleTask(new Task(() =>
                         {
-                            findObject.SendMessage(functionName, param, SendMessageOptions.DontRequireReceiver);
+                            if (findObject)
+                            {
+                                findObject.SendMessage(functionName, param, SendMessageOptions.DontRequireReceiver);
+                            }
                         }));
                     }
                     else
                     {
                         TaskExecutorScript.ScheduleTask(new Task(() =>
                             {
-                                findObject.SendMessage(functionName, SendMessageOptions.DontRequireReceiver);
+                                if (findObject)
+                                {
+                                    findObject.SendMessage(functionName, SendMessageOptions.DontRequireReceiver);
+                                }
                             }));
                     }
                 }

@@ -10,14 +10,14 @@ namespace Assets.Scripts.Network
 {
     static class PacketsManager
     {
-        public static bool Parser(byte[] packetBytes)
+        public static bool Parser(byte[] packetBytes, TcpClientEx tcpClient = null)
         {
             try
             {
                 if (packetBytes == null || packetBytes.Length < 1)
                     return false;
 
-                using (var reader = new BinaryReader(new MemoryStream(packetBytes)))
+                using (var reader = new BinaryReader(new TcpClientEx.ReadStream(packetBytes, tcpClient)))
                 while (reader.BaseStream.Position <= reader.BaseStream.Length - 1)
                 {
                     if (reader.BaseStream.Length - reader.BaseStream.Position < 1)
@@ -188,10 +188,11 @@ namespace Assets.Scripts.Network
 
                         default:
                             Debug.LogError("PacketsManager>Parser: Packet unknown");
-                            break;
+                            return false;
                     }
 
                 }
+                return true;
             }
             catch (Exception exception)
             {
@@ -280,7 +281,7 @@ namespace Assets.Scripts.Network
         {
             var loginReponse = TcpClientEx.ReadStruct<PacketsStructures.LoginReponseStruct>(reader);
             PacketsManagerEvents.LoginReponse(loginReponse);
-            return false;
+            return true;
         }
 
         public static bool SendLogout()
@@ -346,8 +347,9 @@ namespace Assets.Scripts.Network
                 PacketsManagerEvents.PlayerIsConnectedReponse(playerIsConnectedReponseStruct);
                 return true;
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                Debug.LogError("GetPlayerIsConnectedReponse(BinaryReader reader): " + exception);
             }
 
             return false;
@@ -385,8 +387,7 @@ namespace Assets.Scripts.Network
                 return false;
 
             PacketsManagerEvents.SendChatMessage(chatMessageForServerStruct);
-            ServerManager.Current.TcpManager.ClientSocket.Send(Packets.SendChatMessage, chatMessageForServerStruct);
-            return false;
+            return ServerManager.Current.TcpManager.ClientSocket.Send(Packets.SendChatMessage, chatMessageForServerStruct);
         }
 
         internal static bool SendWhisperChatMessage(string message, string forName)
@@ -435,8 +436,10 @@ namespace Assets.Scripts.Network
                 PacketsManagerEvents.GetReloadGun(playerName);
                 return true;
             }
-            catch
-            { }
+            catch (Exception exception)
+            {
+                Debug.LogError("GetReloadGun(BinaryReader reader): " + exception);
+            }
 
             return false;
         }
@@ -472,9 +475,12 @@ namespace Assets.Scripts.Network
             {
                 var fireGunStruct = TcpClientEx.ReadStruct<PacketsStructures.FireGunStruct>(reader);
                 PacketsManagerEvents.GetFireGun(fireGunStruct);
+                return true;
             }
-            catch
-            { }
+            catch (Exception exception)
+            {
+                Debug.LogError("GetFireGun(BinaryReader reader): " + exception);
+            }
 
             return false;
         }
@@ -486,8 +492,10 @@ namespace Assets.Scripts.Network
                 PacketsManagerEvents.UpdateHealth(updateHealthStruct);
                 return true;
             }
-            catch
-            { }
+            catch (Exception exception)
+            {
+                Debug.LogError("GetUpdateHealth(BinaryReader reader): " + exception);
+            }
 
             return false;
         }
@@ -500,8 +508,10 @@ namespace Assets.Scripts.Network
                 PacketsManagerEvents.UpdateHungerPercent(value);
                 return true;
             }
-            catch
-            { }
+            catch (Exception exception)
+            {
+                Debug.LogError("GetUpdateHungerPercent(BinaryReader reader): " + exception);
+            }
 
             return false;
         }
@@ -513,8 +523,10 @@ namespace Assets.Scripts.Network
                 PacketsManagerEvents.UpdateThirstPercent(value);
                 return true;
             }
-            catch
-            { }
+            catch (Exception exception)
+            {
+                Debug.LogError("GetUpdateThirstPercent(BinaryReader reader): " + exception);
+            }
 
             return false;
         }

@@ -25,11 +25,14 @@ namespace Assets.Scripts.Network
             {
                 if (e.Message != null)
                 {
-                    PacketsManager.Parser(e.Message);
+                    PacketsManager.Parser(e.Message, _tcpManager.ClientSocket);
                     ServerTcpManagerEvents.NewServerMessage(e.Message);
                 }
             }
-            catch { }
+            catch (System.Exception exception)
+            {
+                UnityEngine.Debug.LogError("NewServerMessage(TcpManager.ServerSendMessageEventArgs e): " + exception);
+            }
         }
     }
 }

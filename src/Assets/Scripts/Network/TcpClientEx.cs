@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.InteropServices;
 using Assets.Scripts.Events;
@@ -198,7 +199,7 @@ namespace Assets.Scripts.Network
 
                     if (item.FieldType == typeof(string))
                     {
-                        var s = (string)value;
+                        var s = (string)value ?? string.Empty;
 
                         if (!s.EndsWith("\0", StringComparison.Ordinal))
                         {
@@ -255,7 +256,7 @@ namespace Assets.Scripts.Network
             {
                 using (var memStream = new MemoryStream())
                 {
-                    var binForm = new BinaryFormatter();
+                    var binForm = new BinaryFormatter { Binder = new ValueTypesBinder() };
                     memStream.Write(arrBytes, 0, arrBytes.Length);
                     memStream.Seek(0, SeekOrigin.Begin);
 
@@ -269,6 +270,23 @@ namespace Assets.Scripts.Network
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Lets only primitive values and strings be read from a message.
+        /// </summary>
+        class ValueTypesBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = Type.GetType(typeName);
+                if (type == null || !(type.IsPrimitive || type == typeof(string)))
+                {
+                    throw new SerializationException("Type not allowed: " + typeName);
+                }
+
+                return type;
+            }
         }
         #endregion
 
@@ -458,6 +476,50 @@ namespace Assets.Scripts.Network
             {}
 
             return new byte[] { };
+        }
+
+        /// <summary>
+        /// The bytes of one read; a packet that goes on past them is completed from the connection.
+        /// </summary>
+        internal class ReadStream : MemoryStream
+        {
+            readonly TcpClientEx _client;
+
+            public ReadStream(byte[] bytes, TcpClientEx client)
+            {
+                Write(bytes, 0, bytes.Length);
+                Position = 0;
+                _client = client;
+            }
+
+            void Fill()
+            {
+                if (_client != null && Position == Length)
+                {
+                    var position = Position;
+                    var more = _client.Read();
+                    Write(more, 0, more.Length);
+                    Position = position;
+                }
+            }
+
+            public override int ReadByte()
+            {
+                Fill();
+                return base.ReadByte();
+            }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                Fill();
+                return base.Read(buffer, offset, count);
+            }
+
+            public override int Read(Span<byte> buffer)
+            {
+                Fill();
+                return base.Read(buffer);
+            }
         }
         #endregion
     }

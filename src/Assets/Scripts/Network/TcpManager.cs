@@ -83,6 +83,10 @@ namespace Assets.Scripts.Network
                 while (_isRunning && ClientSocket.IsConnected())
                 {
                     byte[] message = client.Read();
+                    if (message.Length == 0)
+                    {
+                        break;
+                    }
                     if (message != null)
                     {
                         try
@@ -97,11 +101,19 @@ namespace Assets.Scripts.Network
                                 OnServerSendMessage(e);
                             }
                         }
-                        catch { }
+                        catch (Exception exception)
+                        {
+                            Debug.LogError("ThreadNewServerMessages(object clientObj): " + exception);
+                        }
                     }
                 }
             }
             catch { }
+
+            if (_isRunning)
+            {
+                Stop();
+            }
         }
     }
 }
