@@ -78,7 +78,7 @@ public class ArmBase : MonoBehaviour
 
             // Also runs for weapons that cannot aim, and while reloading, so those frames always
             // reset the view to 60 FOV and the hip pose.
-            if ((!Input.GetButton("Fire2") || !_reloadTimer.IsReady))
+            if ((!Weapon.CanAim || !Input.GetButton("Fire2") || !_reloadTimer.IsReady))
             {
                 transform.parent.transform.parent.GetComponent<MouseLook>().currentAimRacio = 1f;
                 transform.parent.transform.parent.camera.fieldOfView = 60;
@@ -279,7 +279,7 @@ public class ArmBase : MonoBehaviour
         {
             float recoil = Weapon.Recoil;
             // Aiming cuts recoil by 30%: a Recoil of 2 kicks up to ±1.4 degrees on each axis.
-            if (Weapon.CanAim && Input.GetButton("Fire2"))
+            if (Weapon.CanAim && (IsControled ? Input.GetButton("Fire2") : Fire2Input))
             {
                 recoil = (float)(recoil * 0.7);
             }

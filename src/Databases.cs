@@ -104,8 +104,12 @@ public class Databases : MonoBehaviour
                             var updateditem = ItemsDB.Items[index];
                             try
                             {
-                                // If loading throws, the item gets the unknown icon.
+                                // If loading throws or finds nothing, the item gets the unknown icon.
                                 updateditem.Texture = Resources.Load("Images/ItemsIcon/" + ItemsDB.Items[index].Icon) as Texture2D;
+                                if (updateditem.Texture == null)
+                                {
+                                    updateditem.Texture = Resources.Load("Images/ItemsIcon/unknown") as Texture2D;
+                                }
                             }
                             catch
                             {

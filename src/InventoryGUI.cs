@@ -168,10 +168,10 @@ public class InventoryGUI : MonoBehaviour
                 GridPosition.y + gridTruaComposition * ItemSize.y, ItemSize.x, ItemSize.y);
             _gridsButtonClick[i] = GUI.Button(newRect, Items[i],_styleButton);
             // Stores the slot in screen space by adding the window and scroll-view offsets, so
-            // DragAndDropMouse can test it against the mouse position. The scroll offset itself is
-            // not added.
-            _gridsRect[i] = new Rect(_dragWindowPosition.x + newRect.x + ScrollPosition.x,
-                _dragWindowPosition.y +  newRect.y + ScrollPosition.y, newRect.width, newRect.height);
+            // DragAndDropMouse can test it against the mouse position. The scroll offset is
+            // subtracted.
+            _gridsRect[i] = new Rect(_dragWindowPosition.x + newRect.x + ScrollPosition.x - scrollBarChopGrid.x,
+                _dragWindowPosition.y +  newRect.y + ScrollPosition.y - scrollBarChopGrid.y, newRect.width, newRect.height);
         }
 
         GUI.EndScrollView();

@@ -58,7 +58,7 @@ public class PlayerInteract : MonoBehaviour
         {
             var xy = camera.WorldToScreenPoint(CurentTargetGameObject.transform.position);
 
-            GUI.Label(new Rect(xy.x, Screen.currentResolution.height - xy.y - 200, 200, 200), _textAtShow);
+            GUI.Label(new Rect(xy.x, Screen.height - xy.y - 200, 200, 200), _textAtShow);
         }
     }
 }

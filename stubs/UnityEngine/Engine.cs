@@ -373,11 +373,6 @@ namespace UnityEngine
         {
             get { return 768; }
         }
-
-        public static Resolution currentResolution
-        {
-            get { return new Resolution { height = height }; }
-        }
     }
 
     public static class Debug

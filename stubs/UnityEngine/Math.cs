@@ -301,11 +301,6 @@ namespace UnityEngine
         }
     }
 
-    public struct Resolution
-    {
-        public int height;
-    }
-
     public static class Mathf
     {
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }

@@ -28,6 +28,11 @@ namespace Assets.Scripts.Player
 
             var renderers = transform.GetComponentsInChildren<Renderer>();
 
+            if (transform.transform.renderer == null && renderers.Length > 0)
+            {
+                bounds = renderers[0].bounds;
+            }
+
             foreach (var render in renderers)
             {
                 bounds.Encapsulate(render.bounds);
@@ -48,17 +53,17 @@ namespace Assets.Scripts.Player
             return Vector3.Distance(posFrom, posTo);
         }
 
-        public static void SetX(this Vector3 pos, float x)
+        public static void SetX(this ref Vector3 pos, float x)
         {
             pos = new Vector3(x, pos.y, pos.z);
         }
 
-        public static void SetY(this Vector3 pos, float y)
+        public static void SetY(this ref Vector3 pos, float y)
         {
             pos = new Vector3(pos.x, y, pos.z);
         }
 
-        public static void SetZ(this Vector3 pos, float z)
+        public static void SetZ(this ref Vector3 pos, float z)
         {
             pos = new Vector3(pos.x, pos.y, z);
         }
