@@ -4,7 +4,6 @@ using Assets.Scripts.Network;
 using System.Collections.Generic;
 using UnityEngine;
 using Timer = Assets.Scripts.Others.Timer;
-using PacketsStructuresAlias = Assets.Scripts.Network.PacketsStructures;
 
 public class GameObjectNetworkManager : MonoBehaviour
 {
@@ -113,7 +112,7 @@ public class GameObjectNetworkManager : MonoBehaviour
     {
         try
         {
-            PacketsStructuresAlias.PlayerStatReponseStruct playerStat = new PacketsStructuresAlias.PlayerStatReponseStruct();
+            PacketsStructures.PlayerStatReponseStruct playerStat = new PacketsStructures.PlayerStatReponseStruct();
 
             if (this.MainPlayerGameObject == null)
             {
@@ -131,9 +130,9 @@ public class GameObjectNetworkManager : MonoBehaviour
             playerStat.Position.FromVector3(this.MainPlayerGameObject.transform.position);
             playerStat.Direction.FromVector3(characterMotor.inputMoveDirection);
             playerStat.Rotation.FromVector3(this.MainPlayerGameObject.transform.localEulerAngles);
-            Transform[] mChildren = this.MainPlayerGameObject.GetComponentsInChildren<Transform>();
+            Transform[] children = this.MainPlayerGameObject.GetComponentsInChildren<Transform>();
 
-            foreach (var transform in mChildren)
+            foreach (var transform in children)
             {
                 if (transform.name == "Bip001 Head")
                 {
@@ -176,7 +175,7 @@ public class GameObjectNetworkManager : MonoBehaviour
         }
     }
 
-    private void OnLoginReponse(PacketsStructuresAlias.LoginReponseStruct reponseresult)
+    private void OnLoginReponse(PacketsStructures.LoginReponseStruct reponseresult)
     {
         if (reponseresult.Result == true)
         {
@@ -190,7 +189,7 @@ public class GameObjectNetworkManager : MonoBehaviour
         PacketsManager.SendWorldObjectsRequest();
     }
 
-    private void OnPlayerStatReponse(PacketsStructuresAlias.PlayerStatReponseStruct packet)
+    private void OnPlayerStatReponse(PacketsStructures.PlayerStatReponseStruct packet)
     {
         if (packet.PlayerName != null)
         {
@@ -235,7 +234,7 @@ public class GameObjectNetworkManager : MonoBehaviour
         }
     }
 
-    private void OnPlayerIsConnectedReponse(PacketsStructuresAlias.PlayerIsConnectedReponseStruct packet)
+    private void OnPlayerIsConnectedReponse(PacketsStructures.PlayerIsConnectedReponseStruct packet)
     {
         if (!packet.IsConnected)
         {
@@ -272,7 +271,7 @@ public class GameObjectNetworkManager : MonoBehaviour
         }
     }
 
-    private void OnGetFireGun(PacketsStructuresAlias.FireGunStruct packet)
+    private void OnGetFireGun(PacketsStructures.FireGunStruct packet)
     {
         GameObject go;
 
@@ -308,7 +307,7 @@ public class GameObjectNetworkManager : MonoBehaviour
         }
     }
 
-    private void OnUpdateHealth(PacketsStructuresAlias.UpdateHealth updatehealth)
+    private void OnUpdateHealth(PacketsStructures.UpdateHealth updatehealth)
     {
         GameObject go;
 
@@ -380,7 +379,7 @@ public class GameObjectNetworkManager : MonoBehaviour
         }
     }
 
-    private void OnGetDropItem(PacketsStructuresAlias.DropItemStruct dropitem)
+    private void OnGetDropItem(PacketsStructures.DropItemStruct dropitem)
     {
         TaskExecutorScript.ScheduleTask(new Task(
             () =>
@@ -458,7 +457,7 @@ public class GameObjectNetworkManager : MonoBehaviour
         }
     }
 
-    private void OnGetWorldObject(PacketsStructuresAlias.WorldObjectStruct worldObject)
+    private void OnGetWorldObject(PacketsStructures.WorldObjectStruct worldObject)
     {
         Assets.Scripts.Database.WorldObject worldObjectDb = Databases.WorldObjectsDB.GetWorldObjectById(worldObject.WorldObjectId);
 
@@ -489,15 +488,15 @@ public class GameObjectNetworkManager : MonoBehaviour
 
                         GameObjectsNetwork.Remove(worldObject.Name);
                     }
-                    GameObject newPickup = (GameObject) Instantiate(Resources.Load("Prefab/WorldObjects/" + worldObjectDb.PrefabName));
+                    GameObject newWorldObject = (GameObject) Instantiate(Resources.Load("Prefab/WorldObjects/" + worldObjectDb.PrefabName));
 
-                    if (newPickup)
+                    if (newWorldObject)
                     {
-                        newPickup.name = worldObject.Name;
-                        newPickup.transform.position = worldObject.Position.ToVector3();
-                        newPickup.transform.eulerAngles = worldObject.Rotation.ToVector3();
-                        GameObjectsNetwork.Add(worldObject.Name, newPickup);
-                        GameObjectsNetworkEvents.GameObjectAdded(newPickup);
+                        newWorldObject.name = worldObject.Name;
+                        newWorldObject.transform.position = worldObject.Position.ToVector3();
+                        newWorldObject.transform.eulerAngles = worldObject.Rotation.ToVector3();
+                        GameObjectsNetwork.Add(worldObject.Name, newWorldObject);
+                        GameObjectsNetworkEvents.GameObjectAdded(newWorldObject);
                     }
                 }
                 ));
