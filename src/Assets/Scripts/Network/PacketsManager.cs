@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Assets.Scripts.Database;
 using Assets.Scripts.Events;
-using Assets.Scripts.Network;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -196,7 +195,7 @@ namespace Assets.Scripts.Network
             }
             catch (Exception exception)
             {
-                Debug.LogError("bool Parser(byte[] packetBytes, ref TcpClientEx tcpClient): " + exception);
+                Debug.LogError("Parser(byte[] packetBytes, TcpClientEx tcpClient): " + exception);
             }
 
             return false;
@@ -209,8 +208,8 @@ namespace Assets.Scripts.Network
 
         public static bool GetPlayerRefreshSituationTimeInMsReponse(BinaryReader reader)
         {
-            var playerStatReponse = reader.ReadInt32();
-            PacketsManagerEvents.PlayerRefreshSituationTimeInMsReponse(playerStatReponse);
+            var refreshTimeInMs = reader.ReadInt32();
+            PacketsManagerEvents.PlayerRefreshSituationTimeInMsReponse(refreshTimeInMs);
             return true;
         }
 
@@ -222,8 +221,8 @@ namespace Assets.Scripts.Network
 
         public static bool GetOnlinePlayersCountReponse(BinaryReader reader)
         {
-            var playerStatReponse = reader.ReadInt32();
-            PacketsManagerEvents.OnlinePlayersCountReponse(playerStatReponse);
+            var playersCount = reader.ReadInt32();
+            PacketsManagerEvents.OnlinePlayersCountReponse(playersCount);
             return true;
         }
 
@@ -234,8 +233,8 @@ namespace Assets.Scripts.Network
 
         public static bool GetMaxPlayersCountReponse(BinaryReader reader)
         {
-            var playerStatReponse = reader.ReadInt32();
-            PacketsManagerEvents.MaxPlayersReponse(playerStatReponse);
+            var maxPlayers = reader.ReadInt32();
+            PacketsManagerEvents.MaxPlayersReponse(maxPlayers);
             return true;
         }
 
@@ -425,7 +424,7 @@ namespace Assets.Scripts.Network
             return false;
         }
         
-        static bool GetReloadGun(System.IO.BinaryReader reader)
+        static bool GetReloadGun(BinaryReader reader)
         {
             try
             {
@@ -443,7 +442,7 @@ namespace Assets.Scripts.Network
 
             return false;
         }
-        internal static bool SendFireGun(UnityEngine.Vector3 from, UnityEngine.Vector3 direction, string touched = "")
+        internal static bool SendFireGun(Vector3 from, Vector3 direction, string touched = "")
         {
             try
             {
@@ -469,7 +468,7 @@ namespace Assets.Scripts.Network
             { }
             return false;
         }
-        internal static bool GetFireGun(System.IO.BinaryReader reader)
+        internal static bool GetFireGun(BinaryReader reader)
         {
             try
             {
@@ -484,7 +483,7 @@ namespace Assets.Scripts.Network
 
             return false;
         }
-        internal static bool GetUpdateHealth(System.IO.BinaryReader reader)
+        internal static bool GetUpdateHealth(BinaryReader reader)
         {
             try
             {
@@ -500,7 +499,7 @@ namespace Assets.Scripts.Network
             return false;
         }
         
-        internal static bool GetUpdateHungerPercent(System.IO.BinaryReader reader)
+        internal static bool GetUpdateHungerPercent(BinaryReader reader)
         {
             try
             {
@@ -515,7 +514,7 @@ namespace Assets.Scripts.Network
 
             return false;
         }
-        internal static bool GetUpdateThirstPercent(System.IO.BinaryReader reader)
+        internal static bool GetUpdateThirstPercent(BinaryReader reader)
         {
             try
             {
@@ -560,10 +559,10 @@ namespace Assets.Scripts.Network
         {
             try
             {
-                var result = TcpClientEx.ReadString(reader);
-                var reason = TcpClientEx.ReadString(reader);
+                var gameObjectName = TcpClientEx.ReadString(reader);
+                var functionName = TcpClientEx.ReadString(reader);
 
-                if (!string.IsNullOrEmpty(reason) && !string.IsNullOrEmpty(result))
+                if (!string.IsNullOrEmpty(functionName) && !string.IsNullOrEmpty(gameObjectName))
                 {
                     int size = reader.ReadInt32();
                     if (size > 0)
@@ -571,11 +570,11 @@ namespace Assets.Scripts.Network
                         byte[] buffer = reader.ReadBytes(size);
 
                         var obj = TcpClientEx.ByteArrayToObjectDeserialize(buffer);
-                        PacketsManagerEvents.GetSendMessageRemote(result, reason, packet == Packets.BroadcastMessageRemote, obj);
+                        PacketsManagerEvents.GetSendMessageRemote(gameObjectName, functionName, packet == Packets.BroadcastMessageRemote, obj);
                     }
                     else
                     {
-                        PacketsManagerEvents.GetSendMessageRemote(result, reason, packet == Packets.BroadcastMessageRemote, null);
+                        PacketsManagerEvents.GetSendMessageRemote(gameObjectName, functionName, packet == Packets.BroadcastMessageRemote, null);
                     }
 
                     return true;
@@ -633,15 +632,15 @@ namespace Assets.Scripts.Network
         {
             try
             {
-                var inventorySlotBigPacket = TcpClientEx.ReadStruct<PacketsStructures.InventoryContentsByIdReponseStruct>(reader);
-                PacketsManagerEvents.GetInventoryContentsByIdReponse(inventorySlotBigPacket);
+                var inventorySlot = TcpClientEx.ReadStruct<PacketsStructures.InventoryContentsByIdReponseStruct>(reader);
+                PacketsManagerEvents.GetInventoryContentsByIdReponse(inventorySlot);
 
                 return true;
                 
             }
             catch (Exception exception)
             {
-                Debug.LogError("GetDataBaseReponse(BinaryReader reader): " + exception);
+                Debug.LogError("GetInventoryContentsByIdReponse(BinaryReader reader): " + exception);
             }
 
             return false;
@@ -685,9 +684,9 @@ namespace Assets.Scripts.Network
         {
             try
             {
-                var bigDropItem = TcpClientEx.ReadStruct<PacketsStructures.DropItemStruct>(reader);
+                var dropItem = TcpClientEx.ReadStruct<PacketsStructures.DropItemStruct>(reader);
 
-                PacketsManagerEvents.GetDropItem(bigDropItem);
+                PacketsManagerEvents.GetDropItem(dropItem);
                 
                 return true;
             }
@@ -764,7 +763,7 @@ namespace Assets.Scripts.Network
             }
             catch (Exception exception)
             {
-                Debug.LogError("SendUseItem(int inventorySlotId): " + exception);
+                Debug.LogError("SendSplitItemStack(int inventorySlotId): " + exception);
             }
             return false;
         }
@@ -786,9 +785,9 @@ namespace Assets.Scripts.Network
         {
             try
             {
-                var bigWorldObject = TcpClientEx.ReadStruct<PacketsStructures.WorldObjectStruct>(reader);
+                var worldObject = TcpClientEx.ReadStruct<PacketsStructures.WorldObjectStruct>(reader);
 
-                PacketsManagerEvents.GetWorldObject(bigWorldObject);
+                PacketsManagerEvents.GetWorldObject(worldObject);
                 
                 return true;
             }
@@ -816,7 +815,7 @@ namespace Assets.Scripts.Network
 
             return false;
         }
-        public static bool SendWorldObjectForServer(int worldObjectId, UnityEngine.Vector3 position, UnityEngine.Vector3 rotation)
+        public static bool SendWorldObjectForServer(int worldObjectId, Vector3 position, Vector3 rotation)
         {
             try
             {
