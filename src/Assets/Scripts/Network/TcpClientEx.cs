@@ -342,7 +342,7 @@ namespace Assets.Scripts.Network
                 object value = ReadType(reader, item.FieldType);
                 
                 item.SetValue(boxedRead, value);
-            };
+            }
 
             read = (T)boxedRead;
 
@@ -355,7 +355,7 @@ namespace Assets.Scripts.Network
             {
                 object value;
 
-                if (System.Type.GetTypeCode(type) != TypeCode.String)
+                if (Type.GetTypeCode(type) != TypeCode.String)
                 {
                     var size = Marshal.SizeOf(type);
                     var ptr = Marshal.AllocHGlobal(size);
@@ -396,7 +396,7 @@ namespace Assets.Scripts.Network
         {
             try
             {
-                var chars = new List<byte>();
+                var bytes = new List<byte>();
                 while (true)
                 {
                     var b = reader.ReadByte();
@@ -404,10 +404,10 @@ namespace Assets.Scripts.Network
                     {
                         break;
                     }
-                    chars.Add(b);
+                    bytes.Add(b);
                 }
 
-                return Encoding.UTF8.GetString(chars.ToArray());
+                return Encoding.UTF8.GetString(bytes.ToArray());
             }
             catch (Exception ex)
             {
@@ -451,22 +451,22 @@ namespace Assets.Scripts.Network
                     if (stream.CanRead)
                     {
 
-                        var bytes = new BinaryReader(stream);
+                        var reader = new BinaryReader(stream);
 
-                        var mas = new List<byte> { bytes.ReadByte() };
+                        var message = new List<byte> { reader.ReadByte() };
                         {
-                            if (mas.Count > 0)
+                            if (message.Count > 0)
                             {
                                 try
                                 {
                                     while (stream.DataAvailable)
                                     {
-                                        mas.Add(bytes.ReadByte());
+                                        message.Add(reader.ReadByte());
                                     }
                                 }
                                 catch
                                 { }
-                                return mas.ToArray();
+                                return message.ToArray();
                             }
                         }
                     }

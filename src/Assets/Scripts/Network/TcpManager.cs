@@ -1,11 +1,8 @@
 using System.Threading;
-using Assets.Scripts.Network;
 using UnityEngine;
 using System;
-using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using Assets.Scripts.Events;
-using Random = System.Random;
 
 namespace Assets.Scripts.Network
 {
