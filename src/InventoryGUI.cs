@@ -14,7 +14,7 @@ public class InventoryGUI : MonoBehaviour
     private bool _isShowBag;
     private bool _buttonInventoryLastStat;
     private Rect _dragWindowPosition;
-    private Vector2 scrollBarChopGrid = Vector2.zero;
+    private Vector2 _bagScrollPosition = Vector2.zero;
     private int _gridValue = -1;
 	private Vector2 _gridSize;
     private Rect[] _gridsRect;
@@ -99,8 +99,8 @@ public class InventoryGUI : MonoBehaviour
         // For example, six 50-wide slots with 10 between them give 6*50 + 5*10 = 350, centred by
         // subtracting half of it from half the screen width.
         float totalItemBarSize = ItemSize.x*BarItemCount + BarSizeBetweenItem*(BarItemCount - 1);
-        int screenWidth2 = Screen.width/2;
-        float barPositionX = screenWidth2 - totalItemBarSize/ 2;
+        int halfScreenWidth = Screen.width/2;
+        float barPositionX = halfScreenWidth - totalItemBarSize/ 2;
 
         for (int i = 0; i < Items.Length && i < BarItemCount; i++)
         {
@@ -155,23 +155,23 @@ public class InventoryGUI : MonoBehaviour
                 Screen.showCursor = false;
             }
         }
-        scrollBarChopGrid = GUI.BeginScrollView(new Rect(ScrollPosition.x, ScrollPosition.y, ScrollSize.x, ScrollSize.y), scrollBarChopGrid, new Rect(0, 0, 0, _gridSize.y));
-        float gridsH = Mathf.Floor(_gridSize.x / ItemSize.x);
+        _bagScrollPosition = GUI.BeginScrollView(new Rect(ScrollPosition.x, ScrollPosition.y, ScrollSize.x, ScrollSize.y), _bagScrollPosition, new Rect(0, 0, 0, _gridSize.y));
+        float gridColumns = Mathf.Floor(_gridSize.x / ItemSize.x);
         int j = BarItemCount;
         for (int i = j; i < Items.Length; i++)
         {
             // Bag slot index (i - j) becomes a row and a column. For example, with 6 columns index
             // 8 is row 1, column 2.
-            float gridTruaComposition = Mathf.Floor((i - j) / gridsH);
-            float gridPositionX = (i - j) - (gridTruaComposition * gridsH);
-            Rect newRect = new Rect(GridPosition.x + (gridPositionX * ItemSize.x),
-                GridPosition.y + gridTruaComposition * ItemSize.y, ItemSize.x, ItemSize.y);
+            float gridRow = Mathf.Floor((i - j) / gridColumns);
+            float gridColumn = (i - j) - (gridRow * gridColumns);
+            Rect newRect = new Rect(GridPosition.x + (gridColumn * ItemSize.x),
+                GridPosition.y + gridRow * ItemSize.y, ItemSize.x, ItemSize.y);
             _gridsButtonClick[i] = GUI.Button(newRect, Items[i],_styleButton);
             // Stores the slot in screen space by adding the window and scroll-view offsets, so
             // DragAndDropMouse can test it against the mouse position. The scroll offset is
             // subtracted.
-            _gridsRect[i] = new Rect(_dragWindowPosition.x + newRect.x + ScrollPosition.x - scrollBarChopGrid.x,
-                _dragWindowPosition.y +  newRect.y + ScrollPosition.y - scrollBarChopGrid.y, newRect.width, newRect.height);
+            _gridsRect[i] = new Rect(_dragWindowPosition.x + newRect.x + ScrollPosition.x - _bagScrollPosition.x,
+                _dragWindowPosition.y +  newRect.y + ScrollPosition.y - _bagScrollPosition.y, newRect.width, newRect.height);
         }
 
         GUI.EndScrollView();
