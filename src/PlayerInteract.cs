@@ -4,7 +4,7 @@ using Assets.Scripts.Network;
 
 public class PlayerInteract : MonoBehaviour
 {
-    GameObject CurentTargetGameObject;
+    GameObject _currentTargetGameObject;
     bool _lastButtonInteract;
 
     string _textAtShow = string.Empty;
@@ -15,7 +15,7 @@ public class PlayerInteract : MonoBehaviour
 
     void Update()
 	{
-        CurentTargetGameObject = null;
+        _currentTargetGameObject = null;
 
         var hit = new RaycastHit();
 
@@ -23,9 +23,9 @@ public class PlayerInteract : MonoBehaviour
         {
             if (Vector3.Distance(hit.transform.position, transform.parent.position) < 3 && hit.transform.tag.Contains("ItemObjectNetwork"))
             {
-                CurentTargetGameObject = hit.transform.gameObject;
+                _currentTargetGameObject = hit.transform.gameObject;
             
-                var itemPickup = CurentTargetGameObject.GetComponent<ItemPickup>();
+                var itemPickup = _currentTargetGameObject.GetComponent<ItemPickup>();
                 var item = Databases.ItemsDB.GetItemById(itemPickup.ItemSlot.ItemID);
 
                 if (item.ID == itemPickup.ItemSlot.ItemID)
@@ -44,9 +44,9 @@ public class PlayerInteract : MonoBehaviour
             }
         }
 
-	    if (CurentTargetGameObject && CurentTargetGameObject.tag.Contains("ItemObjectNetwork") && Input.GetButton("Interact") && !_lastButtonInteract)
+	    if (_currentTargetGameObject && _currentTargetGameObject.tag.Contains("ItemObjectNetwork") && Input.GetButton("Interact") && !_lastButtonInteract)
 	    {
-            PacketsManager.SendPickUpDropItem(CurentTargetGameObject.name);
+            PacketsManager.SendPickUpDropItem(_currentTargetGameObject.name);
         }
 
         _lastButtonInteract = Input.GetButton("Interact");
@@ -54,9 +54,9 @@ public class PlayerInteract : MonoBehaviour
 
     void OnGUI()
     {
-        if (CurentTargetGameObject)
+        if (_currentTargetGameObject)
         {
-            var xy = camera.WorldToScreenPoint(CurentTargetGameObject.transform.position);
+            var xy = camera.WorldToScreenPoint(_currentTargetGameObject.transform.position);
 
             GUI.Label(new Rect(xy.x, Screen.height - xy.y - 200, 200, 200), _textAtShow);
         }

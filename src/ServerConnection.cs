@@ -55,7 +55,7 @@ public class ServerConnection : MonoBehaviour
         }
     }
 
-    void OnLoginReponse(Assets.Scripts.Network.PacketsStructures.LoginReponseStruct reponseresult)
+    void OnLoginReponse(PacketsStructures.LoginReponseStruct reponseresult)
     {
         if (reponseresult.Result)
         {
