@@ -12,12 +12,12 @@ using UnityEngine;
 /// </summary>
 public class Databases : MonoBehaviour
 {
-    public static Assets.Scripts.Database.EquipmentsDB EquipmentsDB = new Assets.Scripts.Database.EquipmentsDB();
-    public static Assets.Scripts.Database.ItemsDB ItemsDB = new Assets.Scripts.Database.ItemsDB();
-    public static Assets.Scripts.Database.UnitsDB UnitsDB = new Assets.Scripts.Database.UnitsDB();
-    public static Assets.Scripts.Database.VehiclesDB VehiclesDB = new Assets.Scripts.Database.VehiclesDB();
-    public static Assets.Scripts.Database.WeaponsDB WeaponsDB = new Assets.Scripts.Database.WeaponsDB();
-    public static Assets.Scripts.Database.WorldObjectsDB WorldObjectsDB = new Assets.Scripts.Database.WorldObjectsDB();
+    public static EquipmentsDB EquipmentsDB = new EquipmentsDB();
+    public static ItemsDB ItemsDB = new ItemsDB();
+    public static UnitsDB UnitsDB = new UnitsDB();
+    public static VehiclesDB VehiclesDB = new VehiclesDB();
+    public static WeaponsDB WeaponsDB = new WeaponsDB();
+    public static WorldObjectsDB WorldObjectsDB = new WorldObjectsDB();
     /// <summary>
     /// AllDatabasesInizialized is raised only once all six flags are true.
     /// </summary>
@@ -68,12 +68,12 @@ public class Databases : MonoBehaviour
    /// </summary>
    void OnSendDataBaseRequest()
    {
-        EquipmentsDB = new Assets.Scripts.Database.EquipmentsDB();
-        ItemsDB = new Assets.Scripts.Database.ItemsDB();
-        UnitsDB = new Assets.Scripts.Database.UnitsDB();
-        VehiclesDB = new Assets.Scripts.Database.VehiclesDB();
-        WeaponsDB = new Assets.Scripts.Database.WeaponsDB();
-        WorldObjectsDB = new Assets.Scripts.Database.WorldObjectsDB();
+        EquipmentsDB = new EquipmentsDB();
+        ItemsDB = new ItemsDB();
+        UnitsDB = new UnitsDB();
+        VehiclesDB = new VehiclesDB();
+        WeaponsDB = new WeaponsDB();
+        WorldObjectsDB = new WorldObjectsDB();
         DatabasesInizialised = new bool[6];
    }
 
@@ -85,14 +85,14 @@ public class Databases : MonoBehaviour
         {
             case "EquipmentsDB":
             {
-                EquipmentsDB = Assets.Scripts.Database.BaseDB.Load<Assets.Scripts.Database.EquipmentsDB>(databasereponse.DatabaseJson);
+                EquipmentsDB = BaseDB.Load<EquipmentsDB>(databasereponse.DatabaseJson);
                 DatabasesInizialised[0] = true;
                      break;
                 }
 
             case "ItemsDB":
             {
-                ItemsDB = Assets.Scripts.Database.BaseDB.Load<Assets.Scripts.Database.ItemsDB>(databasereponse.DatabaseJson);
+                ItemsDB = BaseDB.Load<ItemsDB>(databasereponse.DatabaseJson);
                  
                     // The Items flag is set only after the icons load in the scheduled task. The
                     // check at the end of this method may already have run by then, so the task
@@ -129,28 +129,28 @@ public class Databases : MonoBehaviour
                 
             case "UnitsDB":
                 {
-                    UnitsDB = Assets.Scripts.Database.BaseDB.Load<Assets.Scripts.Database.UnitsDB>(databasereponse.DatabaseJson);
+                    UnitsDB = BaseDB.Load<UnitsDB>(databasereponse.DatabaseJson);
                     DatabasesInizialised[2] = true;
                     break;
                 }
 
             case "VehiclesDB":
                 {
-                    VehiclesDB = Assets.Scripts.Database.BaseDB.Load<Assets.Scripts.Database.VehiclesDB>(databasereponse.DatabaseJson);
+                    VehiclesDB = BaseDB.Load<VehiclesDB>(databasereponse.DatabaseJson);
                     DatabasesInizialised[3] = true;
                     break;
                 }
 
             case "WeaponsDB":
                 {
-                    WeaponsDB = Assets.Scripts.Database.BaseDB.Load<Assets.Scripts.Database.WeaponsDB>(databasereponse.DatabaseJson);
+                    WeaponsDB = BaseDB.Load<WeaponsDB>(databasereponse.DatabaseJson);
                     DatabasesInizialised[4] = true;
                     break;
                 }
 
             case "WorldObjectsDB":
                 {
-                    WorldObjectsDB = Assets.Scripts.Database.BaseDB.Load<Assets.Scripts.Database.WorldObjectsDB>(databasereponse.DatabaseJson);
+                    WorldObjectsDB = BaseDB.Load<WorldObjectsDB>(databasereponse.DatabaseJson);
                     DatabasesInizialised[5] = true;
                     break;
                 }
