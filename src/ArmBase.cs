@@ -37,8 +37,8 @@ public class ArmBase : MonoBehaviour
     public Vector3 BasePosition;
     public Vector3 BaseRotation;
     public Vector3 BaseScale;
-    private Quaternion baseRotation;
-    private Vector3 basePostion;
+    private Quaternion _startRotation;
+    private Vector3 _startPosition;
 
     private Timer _reloadTimer = new Timer(-1);
     private Timer _rateOfFireTimer = new Timer(-1);
@@ -50,8 +50,8 @@ public class ArmBase : MonoBehaviour
     {
         // The pose at start is the aimed pose; the hip pose is this position offset by (+0.1,
         // -0.05, +0.1).
-        baseRotation = transform.localRotation;
-        basePostion = transform.localPosition;
+        _startRotation = transform.localRotation;
+        _startPosition = transform.localPosition;
 
         if (SpawnPointTransform)
         {
@@ -72,7 +72,7 @@ public class ArmBase : MonoBehaviour
                     // The grandparent must carry both MouseLook and a camera, or this throws.
                     transform.parent.transform.parent.GetComponent<MouseLook>().currentAimRacio = Weapon.AimSpeedRacio;
                     transform.parent.transform.parent.camera.fieldOfView = Weapon.AimFieldOfView;
-                    transform.localPosition = Vector3.MoveTowards(transform.localPosition, basePostion, 0.9f * Time.deltaTime);
+                    transform.localPosition = Vector3.MoveTowards(transform.localPosition, _startPosition, 0.9f * Time.deltaTime);
                 }
             }
 
@@ -83,14 +83,14 @@ public class ArmBase : MonoBehaviour
                 transform.parent.transform.parent.GetComponent<MouseLook>().currentAimRacio = 1f;
                 transform.parent.transform.parent.camera.fieldOfView = 60;
                 transform.localPosition = Vector3.MoveTowards(transform.localPosition,
-                                                                new Vector3(basePostion.x + 0.1f
-                                                                            , basePostion.y - 0.05f, basePostion.z + 0.1f)
+                                                                new Vector3(_startPosition.x + 0.1f
+                                                                            , _startPosition.y - 0.05f, _startPosition.z + 0.1f)
                                                                 , 0.9f * Time.deltaTime);
             }
 
             // Eases back to the starting rotation at 4 × deltaTime per frame, which undoes the
             // recoil kicks added in Fire.
-            transform.localEulerAngles = Quaternion.Slerp(transform.localRotation, baseRotation, Time.deltaTime * 4).eulerAngles;
+            transform.localEulerAngles = Quaternion.Slerp(transform.localRotation, _startRotation, Time.deltaTime * 4).eulerAngles;
             Debug.DrawLine(SpawnPointTransform.position, Vector3.MoveTowards(SpawnPointTransform.position, SpawnPointTransform.position + SpawnPointTransform.forward * Weapon.Range, Weapon.Range));
 
             // Automatic and melee weapons retry every frame while Fire1 is held; the rate-of-fire
@@ -121,19 +121,19 @@ public class ArmBase : MonoBehaviour
             {
                 if (Fire2Input && _reloadTimer.IsReady)
                 {
-                    transform.localPosition = Vector3.MoveTowards(transform.localPosition, basePostion, 0.9f * Time.deltaTime);
+                    transform.localPosition = Vector3.MoveTowards(transform.localPosition, _startPosition, 0.9f * Time.deltaTime);
                 }
             }
 
             if (!Fire2Input || !_reloadTimer.IsReady)
             {
                 transform.localPosition = Vector3.MoveTowards(transform.localPosition,
-                                                                new Vector3(basePostion.x + 0.1f
-                                                                            , basePostion.y - 0.05f, basePostion.z + 0.1f)
+                                                                new Vector3(_startPosition.x + 0.1f
+                                                                            , _startPosition.y - 0.05f, _startPosition.z + 0.1f)
                                                                 , 0.9f * Time.deltaTime);
             }
 
-            transform.localEulerAngles = Quaternion.Slerp(transform.localRotation, baseRotation, Time.deltaTime * 4).eulerAngles;
+            transform.localEulerAngles = Quaternion.Slerp(transform.localRotation, _startRotation, Time.deltaTime * 4).eulerAngles;
             Debug.DrawLine(SpawnPointTransform.position, Vector3.MoveTowards(SpawnPointTransform.position, SpawnPointTransform.position + SpawnPointTransform.forward * Weapon.Range, Weapon.Range));
         }
     }
