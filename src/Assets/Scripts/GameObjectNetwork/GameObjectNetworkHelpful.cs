@@ -289,7 +289,7 @@ namespace Assets.Scripts.GameObjectNetwork
                 }
                 catch (System.Exception e)
                 {
-                    Debug.LogError("ChangeGameObjectPlayerEquipedSlotId(GameObject o, int itemId): " + e);
+                    Debug.LogError("ChangeGameObjectPlayerEquipedItemId(GameObject o, int itemId): " + e);
                 }
             }));
            
@@ -322,8 +322,8 @@ namespace Assets.Scripts.GameObjectNetwork
             {
                 // The search includes the object's own transform and is depth-first, so the first
                 // match by name wins.
-                Transform[] childrens =  gameobject.GetComponentsInChildren<Transform>();
-                foreach (var child in childrens)
+                Transform[] children = gameobject.GetComponentsInChildren<Transform>();
+                foreach (var child in children)
                 {
                     if (child.name == gameObjectChildrenName)
                     {

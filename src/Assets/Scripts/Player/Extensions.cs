@@ -21,14 +21,14 @@ namespace Assets.Scripts.Player
         {
             var bounds = new Bounds(transform.position, Vector3.zero);
 
-            if (transform.transform.renderer != null)
+            if (transform.renderer != null)
             {
-                bounds = new Bounds(transform.transform.renderer.bounds.center, transform.transform.renderer.bounds.size);
+                bounds = new Bounds(transform.renderer.bounds.center, transform.renderer.bounds.size);
             }
 
             var renderers = transform.GetComponentsInChildren<Renderer>();
 
-            if (transform.transform.renderer == null && renderers.Length > 0)
+            if (transform.renderer == null && renderers.Length > 0)
             {
                 bounds = renderers[0].bounds;
             }

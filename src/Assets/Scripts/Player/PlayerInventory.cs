@@ -125,7 +125,7 @@ namespace Assets.Scripts.Player
         void Start()
         {
             if(!WeaponTransform)
-                Debug.LogError("GunTransform no setup.");
+                Debug.LogError("WeaponTransform no setup.");
 
             PacketsManagerEvents.OnLoginReponse += OnLoginReponse;
             PacketsManagerEvents.OnGetInventoryContentsReponse += OnGetInventoryContentsReponse;
